@@ -1,0 +1,4 @@
+namespace ALPEdiusShareServer
+{
+    delegate object ItemGenerator(string strPackedData);
+}
