@@ -7,7 +7,7 @@ namespace ALPEdiusShareServer
     // This class will be used to determine host is same or not with contained network address (NIC).
     // This works as a wrapper of IPAddress[].
     //
-    internal class ALPAddressComparerImpl : IALPAddressComparer
+    internal class ALPAddressComparerImpl : IALPAddressComparer, IALPData
     {
         //
         // IP[] as a return of Dns.GetHostAddresses()

@@ -6,7 +6,6 @@ using System.ServiceModel;
 using System.IO;
 using System.Linq;
 
-using Atlas.Infrastructure.PluginInterfaces;
 using Atlas.Framework.Plugins.ServicesDataModel;
 using Atlas.SoftwareConfiguration.Services.Contracts;
 using Atlas.Service.Contracts;

@@ -1,4 +1,3 @@
-using ALPlugin;
 using System;
 using System.Collections.Generic;
 using Atlas.Service.Contracts;

@@ -8,7 +8,7 @@ namespace ALPEdiusShareServer
     //
     // Implementation of format object.
     //
-    internal class ALPFormatImpl : IALPFormat
+    internal class ALPFormatImpl : IALPFormat, IALPData
     {
         //
         // Contained format info

@@ -8,7 +8,7 @@ namespace ALPEdiusShareServer
     //
     // Implementation of location object.
     //
-    internal class ALPLocationImpl : IALPLocation
+    internal class ALPLocationImpl : IALPLocation, IALPData
     {
         //
         // Location info

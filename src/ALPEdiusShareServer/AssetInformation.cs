@@ -1,4 +1,3 @@
-using AutoDiscovery;
 
 namespace ALPEdiusShareServer
 {
@@ -344,6 +343,14 @@ namespace ALPEdiusShareServer
                     m_containsAssetCount = value;
                 }
             }
+        }
+
+        /// <summary>
+        /// No contained asset is held, so every index is out of range.
+        /// </summary>
+        public IAssetInformation ContainsAsset(int index)
+        {
+            throw new System.ArgumentOutOfRangeException("index");
         }
     }
 }

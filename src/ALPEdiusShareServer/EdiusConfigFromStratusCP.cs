@@ -1,8 +1,6 @@
 using System;
 using System.ServiceModel;
 using Atlas.SoftwareConfiguration.Services.Contracts;
-using Atlas.SoftwareConfiguration.EnumTypes;
-using Atlas.Configuration.EnumTypes;
 using EdiusConfigServiceProxy;
 
 namespace ALPEdiusShareServer

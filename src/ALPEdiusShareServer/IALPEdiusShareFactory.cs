@@ -1,11 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Atlas.Service.Contracts.CommonContracts;
-using Atlas.Service.Contracts.CommonContracts.Items; 
-using Atlas.Service.Sal.BaseSal;
-using Atlas.Service.Sal.AssetSal;
-using Atlas.Service.Sal.SubscriptionSal;
-using Atlas.Utilities;
 
 namespace ALPEdiusShareServer
 {

@@ -9,7 +9,7 @@ namespace ALPEdiusShareServer
     //
     // Implementation of base object of K2 asset object.
     //
-    internal abstract class K2AssetBaseImpl : IK2Asset
+    internal abstract class K2AssetBaseImpl : IK2Asset, IALPData
     {
         //
         // Packed data
