@@ -4,8 +4,6 @@ using Atlas.SoftwareConfiguration.Services.Contracts;
 using StandIns;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace ALPEdiusShareServer.Tests
 {
     //
