@@ -591,7 +591,7 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 		{
 			// We simply call GetMarkersInAsset, which really is a call to a stored procedure to retrieve multiple markers,
 			// that only the 1st one in the list is actually retrieved.
-			string[] strArray = strPackedData.Split(',');
+			string[] strArray = strPackedData.Split(new char[] { ',' }, 2);
 			URI uri;
 			if (2 > strArray.Length || !URI.TryParse(strArray[1], out uri))
 				throw new ArgumentException();
