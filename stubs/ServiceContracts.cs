@@ -176,7 +176,7 @@ namespace Atlas.Service.Contracts
         public ChangeType Type { get; private set; }
         public ChangeSubtype Subtype { get; private set; }
 
-        public bool Matches(Change change)
+        internal bool Matches(Change change)
         {
             return (ChangeType.Any == Type || Type == change.ChangeType)
                 && (ChangeSubtype.Any == Subtype || Subtype == change.ChangeSubtype);

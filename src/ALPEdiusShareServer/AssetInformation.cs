@@ -1,4 +1,3 @@
-
 namespace ALPEdiusShareServer
 {
     /// <summary>
