@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 
 namespace ALPEdiusShareServer
@@ -36,9 +37,13 @@ namespace ALPEdiusShareServer
             {
                 try
                 {
-                    // A DNS failure is swallowed and leaves m_pAddr null. Such an instance then
-                    // never compares equal to anything, not even to itself.
-                    m_pAddr = Dns.GetHostAddresses( m_strAddress );
+                    // Each name of a multi-NIC list is resolved on its own. A DNS failure is
+                    // swallowed and leaves m_pAddr null. Such an instance then never compares
+                    // equal to anything, not even to itself.
+                    List<IPAddress> addrs = new List<IPAddress>();
+                    foreach( string strName in m_strAddress.Split( '|' ) )
+                        addrs.AddRange( Dns.GetHostAddresses( strName ) );
+                    m_pAddr = addrs.ToArray();
                 }
                 catch
                 {

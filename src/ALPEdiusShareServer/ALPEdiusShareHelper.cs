@@ -287,12 +287,12 @@ namespace ALPEdiusShareServer
         internal ALPClipMarkerWatcherImpl(string strHostName, object objLock)
         {
             // The subscription is made in the constructor. An exception from Subscribe escapes
-            // here, before m_objLock is assigned.
+            // here, after m_objLock is assigned, so the finalizer can still take the lock.
+            m_objLock = objLock;
             m_subSal = new SubscriptionSal(strHostName, 80, true);
             DoSubscribe(m_subSal, ref m_subscription);
             m_list = null;
             m_strHostName = strHostName;
-            m_objLock = objLock;
         }
 
         ~ALPClipMarkerWatcherImpl()
@@ -309,12 +309,18 @@ namespace ALPEdiusShareServer
         {
             lock (m_objLock)
             {
-                if (null != m_subscription)
+                if (null != m_subSal)
                 {
                     try
                     {
-                        m_subSal.Unsubscribe(m_subscription.Token.Value);
-                        m_subSal.Dispose();
+                        try
+                        {
+                            m_subSal.Unsubscribe(m_subscription.Token.Value);
+                        }
+                        finally
+                        {
+                            m_subSal.Dispose();
+                        }
                     }
                     catch
                     {

@@ -277,7 +277,7 @@ namespace ALPEdiusShareServer
                     // Default.
                     case GeneralConfigEnum.EDigitalRefLvl._20dBFS:  return ALPDigitalRefLevelType._20dBFS;
                     case GeneralConfigEnum.EDigitalRefLvl._18dBFS:  return ALPDigitalRefLevelType._18dBFS;
-                    case GeneralConfigEnum.EDigitalRefLvl._16dBFS:  return ALPDigitalRefLevelType._12dBFS;
+                    case GeneralConfigEnum.EDigitalRefLvl._16dBFS:  return ALPDigitalRefLevelType._16dBFS;
                     }
                 }
                 catch

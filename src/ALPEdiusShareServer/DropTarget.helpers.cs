@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices.ComTypes;
 using System.Runtime.InteropServices;
 using Atlas.Framework.Controls;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
 using IDataObject = System.Runtime.InteropServices.ComTypes.IDataObject;
@@ -71,6 +73,7 @@ namespace ALPEdiusShareServer
                             if (s_guidSerialized.Equals(guidStored))
                             {
                                 BinaryFormatter binFmt = new BinaryFormatter();
+                                binFmt.Binder = new ClipboardHelperBinder();
 
                                 ret = binFmt.Deserialize(mem) as ClipboardHelper;
                             }
@@ -88,6 +91,27 @@ namespace ALPEdiusShareServer
             }
 
             return ret;
+        }
+
+        //
+        // Lets the formatter make only what a drop carries: the ClipboardHelper and its ids.
+        // Any other type in the stream throws SerializationException.
+        //
+        sealed class ClipboardHelperBinder : SerializationBinder
+        {
+            static Type[] s_types = { typeof(ClipboardHelper), typeof(List<KeyValuePair<Guid, string>>), typeof(KeyValuePair<Guid, string>), typeof(Guid) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                foreach (Type type in s_types)
+                {
+                    if (type.FullName == typeName)
+                    {
+                        return type;
+                    }
+                }
+                throw new SerializationException(typeName);
+            }
         }
     }
 

@@ -66,22 +66,24 @@ namespace ALPEdiusShareServer
 
             Timecode time;
             time = GetDuration(logicalAsset);
-            assetInformation.duration = time.ToString();
+            assetInformation.duration = time?.ToString();
 
             time = GetMarkIn(logicalAsset);
-            assetInformation.srcInTimeCode = time.ToString();
+            assetInformation.srcInTimeCode = time?.ToString();
 
             time = GetMarkOut(logicalAsset);
-            assetInformation.srcOutTimeCode = time.ToString();
+            assetInformation.srcOutTimeCode = time?.ToString();
 
             VideoFormat format = GetFormat(logicalAsset);
+            // Without a format the rate is taken as 0, which falls to 1/1 below.
+            double formatRate = (format != null) ? format.FrameRate : 0;
             // A fractional rate is matched against the two 1001-based rates by scaling with 1001.
             // For 29.97, 29.97 * 1001 = 29999.97 is within 1 of 30000, giving 30000/1001; 59.94 *
             // 1001 = 59999.94 gives 60000/1001. The tolerance of 1 absorbs rounding in the stored
             // double. Any other fractional rate, e.g. 23.976 (23999.976), falls to 1/1.
-            if (Math.Abs(format.FrameRate - (int)format.FrameRate) != 0)
+            if (Math.Abs(formatRate - (int)formatRate) != 0)
             {
-                double framerate = format.FrameRate * 1001;
+                double framerate = formatRate * 1001;
                 if (Math.Abs(30000 - framerate) < 1)
                 {
                     assetInformation.framerateDenominator = 1001;
@@ -102,7 +104,7 @@ namespace ALPEdiusShareServer
             {
                 // For whole rates, only 25 and 50 are recognised; 24, 30, 60 and all others become
                 // 1/1. The cast is exact here because the fractional part is zero.
-                switch ((int)format.FrameRate)
+                switch ((int)formatRate)
                 {
                 case 50:
                     assetInformation.framerateDenominator = 1;
@@ -119,10 +121,11 @@ namespace ALPEdiusShareServer
                 }
             }
 
-            // These are fixed values written for every asset, whatever the asset itself holds.
+            // Drop frame exists only for the 1001-based rates. The rest are fixed values written
+            // for every asset, whatever the asset itself holds.
             assetInformation.videoTrackCount = 0;
             assetInformation.audioTrackCount = 0;
-            assetInformation.isDropFrame = true;
+            assetInformation.isDropFrame = (assetInformation.framerateDenominator == 1001);
             assetInformation.containsAssetCount = 0;
 
             assetInformation.startTimeCode = "";

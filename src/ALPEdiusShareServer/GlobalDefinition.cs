@@ -141,6 +141,7 @@ namespace ALPEdiusShareServer
         _20dBFS = 0,
         _18dBFS = 1,
         _12dBFS = 2,
+        _16dBFS = 3,
     }
 
     /// <summary>Time code formats under consideration in this library.</summary>

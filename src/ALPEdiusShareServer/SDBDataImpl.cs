@@ -596,12 +596,14 @@ namespace ALPEdiusShareServer
         }
 
         /// <summary>
-        /// Takes no lock, unlike every other member here. Another thread holding the same lock
-        /// object can change fields while the update runs.
+        /// Holds the lock while the update runs, so no wrapper changes fields meanwhile.
         /// </summary>
         public bool CommitToSDB()
         {
-            return ALPEdiusShareFactory.UpdatePlaceholder(m_placeholder);
+            lock (m_objLock)
+            {
+                return ALPEdiusShareFactory.UpdatePlaceholder(m_placeholder);
+            }
         }
     }
 }

@@ -52,6 +52,18 @@ namespace ALPEdiusShareServer.Tests
         }
 
         [Fact]
+        public void AnAssetThatIsNotHeldGivesNulls()
+        {
+            StandInCore.VidAudioSettings = new VidAudioSettingConfigurationData();
+            using (ALPEdiusShareFactory pFactory = new ALPEdiusShareFactory())
+            {
+                IAssetInformation pInfo = pFactory.CreateAssetInformation(s_strCore, s_strUri);
+                Assert.Equal(new string[] { null, null, null, null }, new[] { pInfo.clipName, pInfo.duration, pInfo.srcInTimeCode, pInfo.srcOutTimeCode });
+                Assert.Equal(new[] { 1, 1 }, new[] { pInfo.framerateNumerator, pInfo.framerateDenominator });
+            }
+        }
+
+        [Fact]
         public void AServerThatIsNotTheCoresIsNotReached()
         {
             Assert.Throws<EndpointNotFoundException>(() => Create("other01", 25));

@@ -1,4 +1,7 @@
 using System;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.ServiceModel;
 using Atlas.Service.Contracts;
 using StandIns;
 using Xunit;
@@ -146,6 +149,19 @@ namespace ALPEdiusShareServer.Tests
                 }
                 Assert.Empty(StandInCore.Subscriptions);
             }
+        }
+
+        [Fact]
+        public void AWatcherThatCannotSubscribeIsFinalizedQuietly()
+        {
+            // The factory watches the core alone: this watches a host that is not there, then
+            // finalizes what the failed constructor left, as the GC would.
+            Type type = typeof(ALPEdiusShareFactory).Assembly.GetType("ALPEdiusShareServer.ALPClipMarkerWatcherImpl");
+            object objWatcher = FormatterServices.GetUninitializedObject(type);
+            ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(string), typeof(object) }, null);
+            Exception e = Assert.Throws<TargetInvocationException>(() => ctor.Invoke(objWatcher, new object[] { "other01", new object() }));
+            Assert.IsType<EndpointNotFoundException>(e.InnerException);
+            type.GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(objWatcher, null);
         }
     }
 }

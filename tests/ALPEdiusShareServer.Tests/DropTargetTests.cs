@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Atlas.Framework.Controls;
 using Atlas.Framework.Plugins.ALPlugin;
@@ -25,13 +26,33 @@ namespace ALPEdiusShareServer.Tests
         {
             ClipboardHelper helper = new ClipboardHelper();
             helper.Ids.AddRange(pItems);
+            return Drop(guidHeader, helper);
+        }
+
+        private static IntPtr Drop(Guid guidHeader, object objPayload)
+        {
             MemoryStream mem = new MemoryStream();
             mem.Write(guidHeader.ToByteArray(), 0, 16);
-            new BinaryFormatter().Serialize(mem, helper);
+            new BinaryFormatter().Serialize(mem, objPayload);
             byte[] pBytes = mem.ToArray();
             IntPtr hglobal = Marshal.AllocHGlobal(pBytes.Length);
             Marshal.Copy(pBytes, 0, hglobal, pBytes.Length);
             return hglobal;
+        }
+
+        //
+        // A payload of another type, which records whether a drop brought it back to life.
+        //
+        [Serializable]
+        public class ForeignPayload
+        {
+            public static bool s_bDeserialized;
+
+            [OnDeserialized]
+            private void Deserialized(StreamingContext context)
+            {
+                s_bDeserialized = true;
+            }
         }
 
         private static KeyValuePair<Guid, string> HeldAsset(string strAssetId)
@@ -104,6 +125,8 @@ namespace ALPEdiusShareServer.Tests
         {
             IntPtr hglobalMixed = Drop(s_guidDrop, HeldAsset("a1"), new KeyValuePair<Guid, string>(new ALPluginFactory().Id, "ph1"));
             IntPtr hglobalForeign = Drop(Guid.NewGuid(), HeldAsset("a1"));
+            IntPtr hglobalOther = Drop(s_guidDrop, new ForeignPayload());
+            ForeignPayload.s_bDeserialized = false;
             try
             {
                 using (ALPEdiusShareFactory pFactory = new ALPEdiusShareFactory())
@@ -113,12 +136,15 @@ namespace ALPEdiusShareServer.Tests
                     Assert.Null(pTarget.GetData2(hglobalMixed, ALPDataType.K2Asset));
                     Assert.False(pTarget.QueryGetData2(hglobalForeign, ALPDataType.K2Asset));
                     Assert.Null(pTarget.GetData2(hglobalForeign, ALPDataType.K2Asset));
+                    Assert.False(pTarget.QueryGetData2(hglobalOther, ALPDataType.K2Asset));
+                    Assert.False(ForeignPayload.s_bDeserialized);
                 }
             }
             finally
             {
                 Marshal.FreeHGlobal(hglobalMixed);
                 Marshal.FreeHGlobal(hglobalForeign);
+                Marshal.FreeHGlobal(hglobalOther);
             }
         }
     }

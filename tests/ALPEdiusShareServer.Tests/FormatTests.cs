@@ -37,11 +37,13 @@ namespace ALPEdiusShareServer.Tests
                 StandInCore.VidAudioSettings = new VidAudioSettingConfigurationData
                 {
                     ReferenceStandard = GeneralConfigEnum.EReferenceStandard.NTSC,
+                    DigitalRefLvl = GeneralConfigEnum.EDigitalRefLvl._16dBFS,
                     VideoFormat = (GeneralConfigEnum.EVideoFormat)99
                 };
                 pFormat = (IALPFormat)pFactory.GetDataFromPackedData("fmt", ALPDataType.Format);
                 Assert.Equal(ALPTimeCodeFormatType.Default, pFormat.tcFormat);
                 Assert.Equal(ALPVideoFormatType.Default, pFormat.videoFormat);
+                Assert.Equal(ALPDigitalRefLevelType._16dBFS, pFormat.digitalRefLevel);
             }
         }
     }

@@ -72,6 +72,7 @@ namespace ALPEdiusShareServer.Tests
                 Assert.True(pComparer.CompareByName("127.0.0.1"));
                 Assert.False(pComparer.CompareByName("no-such-host.invalid"));
                 Assert.False(pComparer.CompareByName(""));
+                Assert.True(pComparer.CompareByName("127.0.0.2|127.0.0.1"));
                 IALPAddressComparer pEmpty = (IALPAddressComparer)pFactory.GetDataFromPackedData("", ALPDataType.AddressComparer);
                 Assert.False(pEmpty.CompareByName(""));
             }
