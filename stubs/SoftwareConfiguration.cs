@@ -102,7 +102,7 @@ namespace Atlas.SoftwareConfiguration.Services.Contracts
     {
         public enum EAudioFormat { PCM_16bits, PCM_24bits }
         public enum EChromaFormat { _4_2_0, _4_1_1, _4_2_2 }
-        public enum ECompressionFormat { MPEG2, IMX30, IMX40, IMX50, DVCPRO, DVCProNineTeenShotHalf, DVCProHD, AVCIntra50, AVCIntra100, AVCHD, DVCam }
+        public enum ECompressionFormat { MPEG2, IMX30, IMX40, IMX50, DVCPRO, DVCPro50, DVCProHD, AVCIntra50, AVCIntra100, AVCHD, DVCam }
         public enum EDigitalRefLvl { _20dBFS, _18dBFS, _16dBFS }
         public enum EGopStructure { LongGOP, IFrame }
         public enum EReferenceStandard { PAL, NTSC }

@@ -701,9 +701,9 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 
 			// The first factory instance in the process does the full load. Each later instance
 			// only reloads the shared statics that are still null, because an earlier attempt may
-			// have failed part way. s_nSpinCount counts live instances and is decremented in
+			// have failed part way. s_nInstanceCount counts live instances and is decremented in
 			// Cleanup.
-			if (0 < s_nSpinCount++)
+			if (0 < s_nInstanceCount++)
 			{
 				// Some servers may have failed to load before, so just check
 				// what has already been loaded here.
@@ -858,8 +858,8 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 			factory.m_bInitialized = false;
 			// Only the last instance to be released tears down the shared statics. Earlier
 			// releases return false, so Dispose skips the forced collection.
-			if (0 < s_nSpinCount)
-				if (0 < --s_nSpinCount)
+			if (0 < s_nInstanceCount)
+				if (0 < --s_nInstanceCount)
 					return false;
 			// The clients are copied out and the statics cleared under s_objRefLock. Disconnect
 			// then runs outside that lock, so a slow or failing Disconnect never blocks readers of
@@ -1170,9 +1170,9 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 	#endregion
 
 	/// <summary>
-	/// The internal spin count.
+	/// The number of live instances.
 	/// </summary>
-	private static int s_nSpinCount = 0;
+	private static int s_nInstanceCount = 0;
 
 	/// <summary>
 	/// The locking object.

@@ -229,7 +229,7 @@ namespace ALPEdiusShareServer
                     case GeneralConfigEnum.ECompressionFormat.IMX40:  return ALPCompressionFormatType.IMX40;
                     case GeneralConfigEnum.ECompressionFormat.IMX50:  return ALPCompressionFormatType.IMX50;
                     case GeneralConfigEnum.ECompressionFormat.DVCPRO:  return ALPCompressionFormatType.DVCPRO;
-                    case GeneralConfigEnum.ECompressionFormat.DVCProNineTeenShotHalf:  return ALPCompressionFormatType.DVCPRO_50;
+                    case GeneralConfigEnum.ECompressionFormat.DVCPro50:  return ALPCompressionFormatType.DVCPRO_50;
                     case GeneralConfigEnum.ECompressionFormat.DVCProHD:  return ALPCompressionFormatType.DVCPRO_HD;
                     case GeneralConfigEnum.ECompressionFormat.AVCIntra50:  return ALPCompressionFormatType.AVCI_50;
                     case GeneralConfigEnum.ECompressionFormat.AVCIntra100:  return ALPCompressionFormatType.AVCI_100;

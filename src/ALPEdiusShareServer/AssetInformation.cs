@@ -139,63 +139,59 @@ namespace ALPEdiusShareServer
             }
         }
 
-        /// <summary>
-        /// The backing field names differ from the property names: m_startstring backs
-        /// startTimeCode, and m_srcInstring and m_srcOutstring back the source points.
-        /// </summary>
-        private string m_startstring;
+        private string m_startTimeCode;
         public string startTimeCode
         {
             get
             {
                 lock (m_objLock)
                 {
-                    return m_startstring;
+                    return m_startTimeCode;
                 }
             }
             set
             {
                 lock (m_objLock)
                 {
-                    m_startstring = value;
+                    m_startTimeCode = value;
                 }
             }
         }
 
-        private string m_srcInstring;
+        private string m_srcInTimeCode;
         public string srcInTimeCode
         {
             get
             {
                 lock (m_objLock)
                 {
-                    return m_srcInstring;
+                    return m_srcInTimeCode;
                 }
             }
             set
             {
                 lock (m_objLock)
                 {
-                    m_srcInstring = value;
+                    m_srcInTimeCode = value;
                 }
             }
         }
 
-        private string m_srcOutstring;
+        private string m_srcOutTimeCode;
         public string srcOutTimeCode
         {
             get
             {
                 lock (m_objLock)
                 {
-                    return m_srcOutstring;
+                    return m_srcOutTimeCode;
                 }
             }
             set
             {
                 lock (m_objLock)
                 {
-                    m_srcOutstring = value;
+                    m_srcOutTimeCode = value;
                 }
             }
         }
@@ -246,21 +242,21 @@ namespace ALPEdiusShareServer
         /// <summary>
         /// Create sets the start and timeline points to empty strings, not to a zero timecode.
         /// </summary>
-        private string m_timelineInstring;
+        private string m_timelineInTimeCode;
         public string timelineInTimeCode
         {
             get
             {
                 lock (m_objLock)
                 {
-                    return m_timelineInstring;
+                    return m_timelineInTimeCode;
                 }
             }
             set
             {
                 lock (m_objLock)
                 {
-                    m_timelineInstring = value;
+                    m_timelineInTimeCode = value;
                 }
             }
         }

@@ -59,17 +59,17 @@ namespace ALPEdiusShareServer
                 IntPtr memIds = GlobalLock(hglobal);
                 try
                 {
-                    byte[] s = new byte[sizeofGuid];
+                    byte[] byteGuid = new byte[sizeofGuid];
                     byte[] byteIds = new byte[idsize];
                     Marshal.Copy(memIds, byteIds, 0, idsize);
                     Stream mem = new MemoryStream(byteIds);
                     try
                     {
-                        int readsize = mem.Read(s, 0, sizeofGuid);
+                        int readsize = mem.Read(byteGuid, 0, sizeofGuid);
 
                         if (readsize == sizeofGuid)
                         {
-                            Guid guidStored = new Guid(s);
+                            Guid guidStored = new Guid(byteGuid);
                             if (s_guidSerialized.Equals(guidStored))
                             {
                                 BinaryFormatter binFmt = new BinaryFormatter();

@@ -16,9 +16,9 @@ namespace ALPEdiusShareServer
     /// </summary>
     public class FactoryAssetInformation
     {
-        ServicesAssetFactory s_factoryAsset = null;
+        ServicesAssetFactory m_factoryAsset = null;
 
-        SalManager s_salManager = null;
+        SalManager m_salManager = null;
         static object s_objLock;
 
         public FactoryAssetInformation()
@@ -48,7 +48,7 @@ namespace ALPEdiusShareServer
                 ServicesAssetFactory factoryAsset = new ServicesAssetFactory();
                 lock (s_objLock)
                 {
-                    s_factoryAsset = factoryAsset;
+                    m_factoryAsset = factoryAsset;
                 }
             }
             catch
@@ -215,26 +215,26 @@ namespace ALPEdiusShareServer
 
             if (strStratusServer != null)
             {
-                if (s_salManager != null)
+                if (m_salManager != null)
                 {
-                    if (s_salManager.Hostname != strStratusServer)
+                    if (m_salManager.Hostname != strStratusServer)
                     {
-                        s_salManager = null;
+                        m_salManager = null;
                     }
                 }
 
-                if (s_salManager == null)
+                if (m_salManager == null)
                 {
                     SalManager salManager = SalManager.GetConnection(strStratusServer, null, ConnectionType.AssetSAL, false);
 
                     if (salManager != null && salManager.ServiceState == MediaObjectState.Initialized)
                     {
-                        s_salManager = salManager;
+                        m_salManager = salManager;
                     }
                 }
             }
 
-            return s_salManager;
+            return m_salManager;
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace ALPEdiusShareServer.Tests
             {
                 AudioFormat = GeneralConfigEnum.EAudioFormat.PCM_24bits, BitRate = 50,
                 ChromaFormat = GeneralConfigEnum.EChromaFormat._4_2_2,
-                CompressionFormat = GeneralConfigEnum.ECompressionFormat.DVCProNineTeenShotHalf,
+                CompressionFormat = GeneralConfigEnum.ECompressionFormat.DVCPro50,
                 DigitalRefLvl = GeneralConfigEnum.EDigitalRefLvl._18dBFS, GopStructure = GeneralConfigEnum.EGopStructure.IFrame,
                 ReferenceStandard = GeneralConfigEnum.EReferenceStandard.PAL, VideoAspects = GeneralConfigEnum.EVideoAspects.SixteenNine,
                 VideoFormat = GeneralConfigEnum.EVideoFormat._1080i, VideoResolution = GeneralConfigEnum.EVidResolution._1440x1080
