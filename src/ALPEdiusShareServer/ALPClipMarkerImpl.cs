@@ -169,7 +169,7 @@ namespace ALPEdiusShareServer
         /// Format is "type,id,parentId,ticks", for example "1,abc,,5248…" when there is no parent.
         /// ToBinary keeps the DateTime Kind, so FromBinary restores the same local or UTC moment.
         /// </summary>
-        string IALPData.packedData => "" + ((int)m_type).ToString() + ',' + m_strId + ',' + m_strParentId + ',' + m_dateUpdated.ToBinary().ToString();
+        string IALPData.packedData => ((int)m_type).ToString() + ',' + m_strId + ',' + m_strParentId + ',' + m_dateUpdated.ToBinary().ToString();
 
         object IALPClipMarker.GetData(ALPClipMarkerDataType cmdType)
         {
@@ -251,9 +251,9 @@ namespace ALPEdiusShareServer
         {
             lock (m_objLock)
             {
-                // An index of -1 yields a placeholder with no marker. It reports Common as its
+                // The CommonData index yields a placeholder with no marker. It reports Common as its
                 // type, the current time for its dates and only the proxy path as data.
-                return new ALPClipMarkerDataImpl(-1 == nIndex ? null : m_mliMarkers.m_markerList[nIndex], m_strUri, m_mliMarkers.m_strProxyPath, m_objLock);
+                return new ALPClipMarkerDataImpl((int)ALPClipMarkerListSpecialIndexType.CommonData == nIndex ? null : m_mliMarkers.m_markerList[nIndex], m_strUri, m_mliMarkers.m_strProxyPath, m_objLock);
             }
         }
 

@@ -208,65 +208,44 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 	/// <returns></returns>
 	internal ItemGenerator GetItemGenerator(ALPDataType dataType)
 	{
-		// These locals start null on every call, so each "if null" check always passes and a new
-		// delegate is built each time. Nothing is cached across calls.
-		ItemGenerator itemK2AssetGenerator = null;
-		ItemGenerator itemSDBDataGenerator = null;
-		ItemGenerator itemFormatGenerator = null;
-		ItemGenerator itemClipMarkerDataGenerator = null;
-		ItemGenerator itemClipMarkerListGenerator = null;
-		ItemGenerator markerListWatcherGenerator = null;
-
 		switch (dataType)
 		{
 			case ALPDataType.K2Asset:
-				if (null == itemK2AssetGenerator)
-					itemK2AssetGenerator = (x) => GetK2AssetItem(x);
-				return itemK2AssetGenerator;
+				return (x) => GetK2AssetItem(x);
 
 			case ALPDataType.SDB:
-				if (null == itemSDBDataGenerator)
-					itemSDBDataGenerator = (x) => new SDBDataImpl(GetPlaceholder(x), x, s_objRefLock);
-				return itemSDBDataGenerator;
+				return (x) => new SDBDataImpl(GetPlaceholder(x), x, s_objRefLock);
 
 			case ALPDataType.Location:
 				return (x) => new ALPLocationImpl(x);
 
 			case ALPDataType.Format:
-				if (null == itemFormatGenerator)
-					itemFormatGenerator = (x) => new ALPFormatImpl(GetConfigData(), x, s_objRefLock);
-				return itemFormatGenerator;
+				return (x) => new ALPFormatImpl(GetConfigData(), x, s_objRefLock);
 
 			case ALPDataType.AddressComparer:
 				return (x) => new ALPAddressComparerImpl(x);
 
 			case ALPDataType.ClipMarker:
-				if (null == itemClipMarkerDataGenerator)
-					itemClipMarkerDataGenerator = (x) => 
-						{
-							string strClipUri;
-							string strProxyPath;
-							Marker pMarker = GetMarker(x, out strClipUri, out strProxyPath);
-							return new ALPClipMarkerDataImpl(pMarker, strClipUri, strProxyPath, s_objRefLock);
-						};
-				return itemClipMarkerDataGenerator;
+				return (x) =>
+					{
+						string strClipUri;
+						string strProxyPath;
+						Marker pMarker = GetMarker(x, out strClipUri, out strProxyPath);
+						return new ALPClipMarkerDataImpl(pMarker, strClipUri, strProxyPath, s_objRefLock);
+					};
 
 			case ALPDataType.ClipMarkerList:
-				if (null == itemClipMarkerListGenerator)
-					itemClipMarkerListGenerator = (x) =>
-						{
-							string strClipUri = NormalizeUriForMarkerList(x);
-							return new ALPClipMarkerListImpl(new ItemGenerator(GetMarkerList), strClipUri, s_objRefLock);
-						};
-				return itemClipMarkerListGenerator;
+				return (x) =>
+					{
+						string strClipUri = NormalizeUriForMarkerList(x);
+						return new ALPClipMarkerListImpl(new ItemGenerator(GetMarkerList), strClipUri, s_objRefLock);
+					};
 
 			case ALPDataType.ClipMarkerEvent:
 				return (x) => new ALPClipMarkerEventImpl(x);
 
 			case ALPDataType.ClipMarkerWatcher:
-				if (null == markerListWatcherGenerator)
-					markerListWatcherGenerator = (x) => GetClipMarkerWatcher(x);
-				return markerListWatcherGenerator;
+				return (x) => GetClipMarkerWatcher(x);
 
 			default:
 				throw new ArgumentOutOfRangeException();
@@ -280,22 +259,13 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 	/// <returns></returns>
 	internal ItemAuthorizer GetItemAuthorizer(ALPDataType dataType)
 	{
-		// As in GetItemGenerator, these locals are fresh per call, so the authorizer delegate is
-		// rebuilt every time.
-		ItemAuthorizer itemK2AssetAuthorizer = null;
-		ItemAuthorizer itemSDBPlaceholderAuthorizer = null;
-
 		switch (dataType)
 		{
 			case ALPDataType.K2Asset:
-				if (null == itemK2AssetAuthorizer)
-					itemK2AssetAuthorizer = (x, y) => ServiceAssetAuthorizer(x, y);
-				return itemK2AssetAuthorizer;
+				return (x, y) => ServiceAssetAuthorizer(x, y);
 
 			case ALPDataType.SDB:
-				if (null == itemSDBPlaceholderAuthorizer)
-					itemSDBPlaceholderAuthorizer = (x, y) => SDBPlaceholderAuthorizer(x, y);
-				return itemSDBPlaceholderAuthorizer;
+				return (x, y) => SDBPlaceholderAuthorizer(x, y);
 
 			default:
 				throw new ArgumentOutOfRangeException();
@@ -922,8 +892,8 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 		// This is where the playout setting is saved
 		// under any minor version or revision...
 		string strPlayoutConfigDataFile = "PlayoutConfigData.xml";
-		string strConfigPath = string.Format("{0}", Environment.GetFolderPath(
-			Environment.SpecialFolder.CommonApplicationData) + "\\IxmeZo\\PlayoutPluginConfiguration");
+		string strConfigPath = Environment.GetFolderPath(
+			Environment.SpecialFolder.CommonApplicationData) + "\\IxmeZo\\PlayoutPluginConfiguration";
 		string strFullFilePath = string.Format("{0}\\{1}", strConfigPath, strPlayoutConfigDataFile);
 		try
 		{
@@ -948,23 +918,19 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 
 	public IAssetInformation CreateAssetInformation( string serverName, string assetUri )
 	{
-		var assetFactory = new FactoryAssetInformation();
-		var assetInfo = assetFactory.Create(serverName, assetUri);
-		return assetInfo;
+		return new FactoryAssetInformation().Create(serverName, assetUri);
 	}
 
 	public string DecodeSTRATUSLoginPassword( string encryptedString )
 	{
-		string publicKey = "<RSAKeyValue><Modulus>gwQXEIMfJSZRMkHQN2rPx/FWdu6DRJ14CrXuJDYsfIWtJ+DT5PMLPXg5asO+yS7JBpErShZHbXj/AREdb8sa5SCcVHU5QYCxg/mq6D3T21seCn2zxDHOV5EkggePDUVIiZQEktYBCF8wBaM8EwkAIEmpcWjfv3uHYPSmiGpHG30=</Modulus><Exponent>AQAB</Exponent><P>oc9JcaFGjZW8SzDRy/h+s55RrwIEZ6jvjMHPB0MZIe8j+tTK4zpNE3vPzh+I0fbMLLNupkX1YIMAOPxWiICIcQ==</P><Q>z0fz8UYoo9tbOBpupj2KAcvxS9POE9vZWh3IWPN1iXaP7WF1o6TDvtS1t8pLs0MJIj/8IGTHmGn5aHrhD1vpzQ==</Q><DP>jU4IRUMh6eMpXEB19jo764AGtV59mkjdaX6W3TCrcgb01Mefpm/zf2BQSSEgyrtL8n1/05SkhHPibeFvcCVPAQ==</DP><DQ>fH6Y03bx/chH92BYyNv5Qa7+FC74fRD0cJ2msVY4aAGf3FFG2KyjLMCRC/wij15Z5ApOIh6lirNLqybyeckYmQ==</DQ><InverseQ>bshntxLVj5BhvsaBqFSnd+iXmNq0Tvl7SKlfmEaqa0KLiVnFUQHHVK7ckyDhyM0/0N7FBMz8fieKD/QkD8xOmg==</InverseQ><D>BbSZ5IgxRQbkJlIjZSZrogNqhodghA5vedfuZPlO+qU/oyrxT1keNjEUHwgjONOmwXh08CcEOUo5oKxEIegwZZXxL84GbigxYAfPppkBaHj62UdjrvEHRwU3NxjOi8Tb0f5HX+I+Um96FDQyrrJCYmWEo8lQkalqW/GNb/GZ34E=</D></RSAKeyValue>";
-		string plainString = EncryptionHelper.DecryptString( encryptedString, publicKey );
-		return plainString;
+		string privateKey = "<RSAKeyValue><Modulus>gwQXEIMfJSZRMkHQN2rPx/FWdu6DRJ14CrXuJDYsfIWtJ+DT5PMLPXg5asO+yS7JBpErShZHbXj/AREdb8sa5SCcVHU5QYCxg/mq6D3T21seCn2zxDHOV5EkggePDUVIiZQEktYBCF8wBaM8EwkAIEmpcWjfv3uHYPSmiGpHG30=</Modulus><Exponent>AQAB</Exponent><P>oc9JcaFGjZW8SzDRy/h+s55RrwIEZ6jvjMHPB0MZIe8j+tTK4zpNE3vPzh+I0fbMLLNupkX1YIMAOPxWiICIcQ==</P><Q>z0fz8UYoo9tbOBpupj2KAcvxS9POE9vZWh3IWPN1iXaP7WF1o6TDvtS1t8pLs0MJIj/8IGTHmGn5aHrhD1vpzQ==</Q><DP>jU4IRUMh6eMpXEB19jo764AGtV59mkjdaX6W3TCrcgb01Mefpm/zf2BQSSEgyrtL8n1/05SkhHPibeFvcCVPAQ==</DP><DQ>fH6Y03bx/chH92BYyNv5Qa7+FC74fRD0cJ2msVY4aAGf3FFG2KyjLMCRC/wij15Z5ApOIh6lirNLqybyeckYmQ==</DQ><InverseQ>bshntxLVj5BhvsaBqFSnd+iXmNq0Tvl7SKlfmEaqa0KLiVnFUQHHVK7ckyDhyM0/0N7FBMz8fieKD/QkD8xOmg==</InverseQ><D>BbSZ5IgxRQbkJlIjZSZrogNqhodghA5vedfuZPlO+qU/oyrxT1keNjEUHwgjONOmwXh08CcEOUo5oKxEIegwZZXxL84GbigxYAfPppkBaHj62UdjrvEHRwU3NxjOi8Tb0f5HX+I+Um96FDQyrrJCYmWEo8lQkalqW/GNb/GZ34E=</D></RSAKeyValue>";
+		return EncryptionHelper.DecryptString( encryptedString, privateKey );
 	}
 
 	public string EncodeSTRATUSLoginPassword( string nonEncryptedString )
 	{
 		string publicKey = "<RSAKeyValue><Modulus>gwQXEIMfJSZRMkHQN2rPx/FWdu6DRJ14CrXuJDYsfIWtJ+DT5PMLPXg5asO+yS7JBpErShZHbXj/AREdb8sa5SCcVHU5QYCxg/mq6D3T21seCn2zxDHOV5EkggePDUVIiZQEktYBCF8wBaM8EwkAIEmpcWjfv3uHYPSmiGpHG30=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
-		string encryptString = EncryptionHelper.EncryptString( nonEncryptedString, publicKey );
-		return encryptString;
+		return EncryptionHelper.EncryptString( nonEncryptedString, publicKey );
 	}
 
 	public string GetFTPServerInfoFromK2ServerName( string serverNameK2 )

@@ -19,9 +19,7 @@ namespace ALPEdiusShareServer
         {
             string strRSAKeyValue = "<RSAKeyValue><Modulus>gwQXEIMfJSZRMkHQN2rPx/FWdu6DRJ14CrXuJDYsfIWtJ+DT5PMLPXg5asO+yS7JBpErShZHbXj/AREdb8sa5SCcVHU5QYCxg/mq6D3T21seCn2zxDHOV5EkggePDUVIiZQEktYBCF8wBaM8EwkAIEmpcWjfv3uHYPSmiGpHG30=</Modulus><Exponent>AQAB</Exponent><P>oc9JcaFGjZW8SzDRy/h+s55RrwIEZ6jvjMHPB0MZIe8j+tTK4zpNE3vPzh+I0fbMLLNupkX1YIMAOPxWiICIcQ==</P><Q>z0fz8UYoo9tbOBpupj2KAcvxS9POE9vZWh3IWPN1iXaP7WF1o6TDvtS1t8pLs0MJIj/8IGTHmGn5aHrhD1vpzQ==</Q><DP>jU4IRUMh6eMpXEB19jo764AGtV59mkjdaX6W3TCrcgb01Mefpm/zf2BQSSEgyrtL8n1/05SkhHPibeFvcCVPAQ==</DP><DQ>fH6Y03bx/chH92BYyNv5Qa7+FC74fRD0cJ2msVY4aAGf3FFG2KyjLMCRC/wij15Z5ApOIh6lirNLqybyeckYmQ==</DQ><InverseQ>bshntxLVj5BhvsaBqFSnd+iXmNq0Tvl7SKlfmEaqa0KLiVnFUQHHVK7ckyDhyM0/0N7FBMz8fieKD/QkD8xOmg==</InverseQ><D>BbSZ5IgxRQbkJlIjZSZrogNqhodghA5vedfuZPlO+qU/oyrxT1keNjEUHwgjONOmwXh08CcEOUo5oKxEIegwZZXxL84GbigxYAfPppkBaHj62UdjrvEHRwU3NxjOi8Tb0f5HX+I+Um96FDQyrrJCYmWEo8lQkalqW/GNb/GZ34E=</D></RSAKeyValue>";
 
-            string decryptedString = EncryptionHelper.DecryptString(encryptedString, strRSAKeyValue);
-            
-            return decryptedString;
+            return EncryptionHelper.DecryptString(encryptedString, strRSAKeyValue);
         }
 
         public string EncodeSTRATUSLoginPassword(string nonEncryptedString)
@@ -30,9 +28,7 @@ namespace ALPEdiusShareServer
             // matching private key in DecodeSTRATUSLoginPassword.
             string strRSAKeyValue = "<RSAKeyValue><Modulus>gwQXEIMfJSZRMkHQN2rPx/FWdu6DRJ14CrXuJDYsfIWtJ+DT5PMLPXg5asO+yS7JBpErShZHbXj/AREdb8sa5SCcVHU5QYCxg/mq6D3T21seCn2zxDHOV5EkggePDUVIiZQEktYBCF8wBaM8EwkAIEmpcWjfv3uHYPSmiGpHG30=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
 
-            string encryptedString = EncryptionHelper.EncryptString(nonEncryptedString, strRSAKeyValue);
-
-            return encryptedString;
+            return EncryptionHelper.EncryptString(nonEncryptedString, strRSAKeyValue);
         }
     }
 }

@@ -128,7 +128,7 @@ namespace ALPEdiusShareServer
         static IDataObjectParser()
         {
             FORMATETC fmt = new FORMATETC();
-            DataFormat dataFmt = DataFormats.GetDataFormat("IMediaObjectIdList");
+            DataFormat dataFmt = DataFormats.GetDataFormat(ClipboardFormats.MediaObjectIdList);
             fmt.cfFormat = (short)dataFmt.Id; // Clipboard format
             fmt.dwAspect = DVASPECT.DVASPECT_CONTENT; // Content to be displayed
             fmt.lindex = -1; // Currently, all data

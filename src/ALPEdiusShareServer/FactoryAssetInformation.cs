@@ -590,8 +590,7 @@ namespace ALPEdiusShareServer
                 object obj = new object();
                 if (logicalAsset.TryGetValue(WellKnownProperties.Format.PropertyName, ref obj))
                 {
-                    VideoFormat videoFormat = ((Format)obj).VideoFormat;
-                    resultValue = videoFormat;
+                    resultValue = ((Format)obj).VideoFormat;
                 }
             }
 
