@@ -300,9 +300,6 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 		if ("Asset" != id.ItemType)
 			throw new ArgumentException();
 
-		//==============================================================================
-		// 3.1.6 Drag and Drop Integration - Retrieve Clip
-		//==============================================================================
 		try
 		{
 			// Any failure while resolving the SAN location falls through to the plain K2AssetImpl
@@ -313,7 +310,7 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 				MediaFrameCoreData coreData = s_bcdsaData.RetrieveBasecampCoreData();
 				using (AssetSal assetSal = new AssetSal(coreData.CoreHostname, 80, true))
 				{
-					// Step 4: Retrieve the summit device association using Asset Service.
+					// Retrieve the summit device association using Asset Service.
 					AssociationList associationList = assetSal.GetAssociationInAsset(id.ItemId);
 
 					foreach (Association association in associationList)
@@ -322,7 +319,7 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 						if (association.Domain != coreData.Domain || association.RegisteredType != s_regtypeSummit)
 							continue;
 
-						// Step 5. Collect information of physical client and SAN settings (Available SAN device).
+						// Collect information of physical client and SAN settings (Available SAN device).
 						// Summit MDI Configurations
 						SummitMDIConfigurationDataList mdiDataList = s_bcdsaData.RetrieveSummitMDIData();
 						foreach (SummitMDIConfigurationData configurationData in mdiDataList)
@@ -351,7 +348,7 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 
 										bool foundPrimaryK2 = false;
 
-										// Step 6. Collect K2 storage system information.
+										// Collect K2 storage system information.
 										K2SANDeviceList k2Devices = s_k2Config.GetSANDevices(k2San.SANUniqueId);
 										foreach (K2SANDevice k2SanDevice in k2Devices)
 										{
@@ -384,7 +381,7 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 
 											if (k2SanDevice.DeviceConfig.K2iSCSIBridgeConfigurationProperty.IsPrimary)
 											{
-												// Step 7. Located K2 SAN
+												// Located K2 SAN
 												strFtpServerK2 = k2SanDevice.Name;
 												foundPrimaryK2 = true;
 												continue;
@@ -696,9 +693,8 @@ public class ALPEdiusShareFactory : IDisposable, IALPEdiusShareFactory
 
 			if (!serviceAlreadyLoaded)
 			{
-				// 3.1.6 DropTarget Integration
-                // 3.1.7.1. We need to create a ALPluginFactory instance which can be used to create SDBClient.
-                // 3.1.7.2. We need to create a ServicesAssetFactory instance which can be used to resolve SDBPlaceholder packed data.
+				// We need to create a ALPluginFactory instance which can be used to create SDBClient.
+				// We need to create a ServicesAssetFactory instance which can be used to resolve SDBPlaceholder packed data.
 				try
 				{
 					ALPluginFactory factoryAurora = new ALPluginFactory();

@@ -303,14 +303,14 @@ namespace ALPEdiusShareServer
                                 {
                                     if( eachDevice.DeviceConfig.K2iSCSIBridgeConfigurationProperty == null )
                                     {
-																			// When a bridge has no bridge configuration, device
-																			// order decides the answer. The first such bridge
-																			// after the one whose name equals strFTPHost is
-																			// returned as the secondary.
-																			if( foundMainCategory )
-																				return eachDevice.Name;
-																			else if( strFTPHost == eachDevice.Name )
-																				foundMainCategory = true;
+                                        // When a bridge has no bridge configuration, device
+                                        // order decides the answer. The first such bridge
+                                        // after the one whose name equals strFTPHost is
+                                        // returned as the secondary.
+                                        if( foundMainCategory )
+                                            return eachDevice.Name;
+                                        else if( strFTPHost == eachDevice.Name )
+                                            foundMainCategory = true;
                                     }
                                     else
                                     {
@@ -327,8 +327,8 @@ namespace ALPEdiusShareServer
                                         }
                                         else
                                         {
-																					if( foundMainCategory )
-																						return eachDevice.Name;
+                                            if( foundMainCategory )
+                                                return eachDevice.Name;
                                         }
                                     }
                                 }

@@ -447,7 +447,7 @@ namespace ALPEdiusShareServer
                         // Without a host name, this URI is skipped and no connection is attempted.
                         if (!string.IsNullOrEmpty(strHostName))
                         {
-                            //*** Use the domain only when the K2 URI carries one
+                            // Use the domain only when the K2 URI carries one
                             Atlas.Service.Contracts.URI bvUri = new Atlas.Service.Contracts.URI(
                                                                   IsK2OnDomain(logicalAsset.K2Uri) ? 
                                                                   uri.Domain : strHostName,
